@@ -102,7 +102,7 @@ namespace SCleaner.Cleaning
         FileDeleter.DeleteFile(fi.FullName);
       }
       Application.DoEvents();
-      return IsRunning == false;
+      return IsRunning;
     }
 
   }

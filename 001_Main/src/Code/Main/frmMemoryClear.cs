@@ -243,6 +243,8 @@ namespace SCleaner
             this.Name = "frmMemoryClear";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "SCleaner - Cleaning memory";
+            this.Load += new System.EventHandler(this.frmMain_Load);
+            this.Closing += new System.ComponentModel.CancelEventHandler(this.frmMain_Closing);
             this.ResumeLayout(false);
             this.PerformLayout();
 

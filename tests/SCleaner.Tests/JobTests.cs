@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using SCleaner.Cleaning;
+using SCleaner.Dialogs;
+using Xunit;
+
+namespace SCleaner.Tests
+{
+    /// <summary>
+    /// Each job through the start's own code, on input in a temporary folder
+    /// (ApplicationData and LocalApplicationData follow XDG_CONFIG_HOME and XDG_DATA_HOME under Mono).
+    /// </summary>
+    public class JobTests
+    {
+        const string RunMru = @"Software\Microsoft\Windows\CurrentVersion\Explorer\RunMRU";
+        const string OfficeMru = @"Software\Microsoft\Office\12.0\Word\File MRU";
+        const string IEMain = @"Software\Microsoft\Internet Explorer\Main";
+        const string InternetSettings = @"Software\Microsoft\Windows\CurrentVersion\Internet Settings";
+        const string OfficeRecent = @"cfg/Microsoft\Office\Zuletzt verwendet\/";
+
+        /// <summary>What the status dialog showed when it closed.</summary>
+        class Shown
+        {
+            public List<string> Actions = new List<string>();
+            public List<string> Log = new List<string>();
+            public int Progress;
+        }
+
+        static Input NewInput()
+        {
+            Input input = new Input();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(input.Root, "cfg"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(input.Root, "data"));
+            return input;
+        }
+
+        static Shown Run(Action<FileDeleter, StatusDialog> before, params string[] args)
+        {
+            FileDeleter deleter;
+            bool memory;
+            List<CleanTask> tasks = Program.CreateTasks(args, out deleter, out memory);
+            StatusDialog dialog = new StatusDialog();
+            dialog.shutdownTimer.Interval = 100;
+            ListView actions = (ListView)dialog.Controls.Find("listViewCleaningAction", true)[0];
+            ListBox log = (ListBox)dialog.Controls.Find("listBoxLogging", true)[0];
+            Shown shown = new Shown();
+            dialog.FormClosing += delegate
+            {
+                foreach (ListViewItem item in actions.Items)
+                    shown.Actions.Add((item.ForeColor == Color.Red ? "error: " : "") + item.Text);
+                foreach (object line in log.Items)
+                    shown.Log.Add((string)line);
+                shown.Progress = dialog.ProgressBar.Value;
+            };
+            if (before != null)
+                before(deleter, dialog);
+            Program.RunTasks(tasks, deleter, dialog);
+            return shown;
+        }
+
+        static long Count(string database, string table)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + database))
+            {
+                conn.Open();
+                return (long)new SQLiteCommand("SELECT COUNT(*) FROM " + table, conn).ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void HistoryCleansRegistryFirefoxAndChrome()
+        {
+            using (Input input = NewInput())
+            {
+                Registry.CurrentUser.CreateSubKey(RunMru).SetValue("a", "cmd");
+                Registry.CurrentUser.CreateSubKey(OfficeMru).SetValue("Item 1", "letter.doc");
+                string prefs = input.Write(@"cfg/Mozilla\Firefox\Profiles/ab.default/prefs.js", "user_pref(\"browser.sessionstore.enabled\", true);");
+                Input.Link("-s", @"Mozilla\Firefox\Profiles", Path.Combine(input.Root, @"cfg/mozilla\firefox\profiles"));
+                string places = prefs.Replace("prefs.js", "places.sqlite");
+                using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + places))
+                {
+                    conn.Open();
+                    new SQLiteCommand("CREATE TABLE moz_places(id INTEGER PRIMARY KEY, url, favicon_id); CREATE TABLE moz_historyvisits(id INTEGER PRIMARY KEY, place_id);"
+                        + "CREATE TABLE moz_bookmarks(id INTEGER PRIMARY KEY, fk); CREATE TABLE moz_favicons(id INTEGER PRIMARY KEY); CREATE TABLE moz_anno_attributes(id INTEGER PRIMARY KEY, name);"
+                        + "CREATE TABLE moz_annos(id INTEGER PRIMARY KEY, place_id, anno_attribute_id, mime_type, content, flags, expiration, type, dateAdded, lastModified);"
+                        + "CREATE TABLE moz_items_annos(id INTEGER PRIMARY KEY, item_id, anno_attribute_id, mime_type, content, flags, expiration, type, dateAdded, lastModified);"
+                        + "CREATE TABLE moz_inputhistory(place_id, input); INSERT INTO moz_places VALUES(1, 'http://a.example/', NULL); INSERT INTO moz_historyvisits VALUES(1, 1);", conn).ExecuteNonQuery();
+                }
+                string chrome = input.Write(@"data/Google\Chrome\User Data\Default\/History", "visits");
+                try
+                {
+                    Shown shown = Run(null, "history", "-x", "ms office");
+
+                    Assert.Null(Registry.CurrentUser.OpenSubKey(RunMru));
+                    Assert.NotNull(Registry.CurrentUser.OpenSubKey(OfficeMru));
+                    Assert.Contains("(\"browser.sessionstore.enabled\", false)", File.ReadAllText(prefs));
+                    Assert.Equal(0, Count(places, "moz_historyvisits"));
+                    Assert.Equal(0, Count(places, "moz_places"));
+                    Assert.False(File.Exists(chrome));
+                    Assert.Contains(chrome, shown.Log);
+                    Assert.Equal(new[] { "HistorySeveral", "HistoryTypedUrls", "HistoryMozilla", "HistoryChrome", "CacheChrome" }, shown.Actions);
+                    Assert.Equal(1, shown.Progress);
+
+                    Run(null, "History");
+                    Assert.Null(Registry.CurrentUser.OpenSubKey(OfficeMru));
+                }
+                finally
+                {
+                    Registry.CurrentUser.DeleteSubKeyTree(OfficeMru, false);
+                }
+            }
+        }
+
+        [Fact]
+        public void RecentCleansOperaAndRecentFolders()
+        {
+            using (Input input = NewInput())
+            {
+                string global = input.Write(@"cfg/Opera\profile/global.dat", "g");
+                string operaDir = input.Write(@"cfg/Opera\profile/profile\opera.dir", "o");
+                string session = input.Write(@"cfg/Opera\profile/sessions\autosave.win", "[session]\na=1\n[1history]\nurl=http://a.example/\n[window]\nb=2\n");
+                string top = input.Write(OfficeRecent + "letter.lnk", "l");
+                string recent = input.Write(OfficeRecent + "sub/letter.lnk", "l");
+                string kept = input.Write(OfficeRecent + "sub/letter.keep", "k");
+
+                Run(null, "Recent", "-x", "*.keep");
+
+                Assert.False(File.Exists(global));
+                Assert.False(File.Exists(operaDir));
+                Assert.Equal(new[] { "[session]", "a=1", "[window]", "b=2" }, File.ReadAllLines(session));
+                Assert.False(File.Exists(top));
+                Assert.False(File.Exists(recent));
+                Assert.True(File.Exists(kept));
+            }
+        }
+
+        [Fact]
+        public void FormSuggestWritesValuesAndReportsAMissingKey()
+        {
+            Registry.CurrentUser.CreateSubKey(IEMain);
+            Registry.CurrentUser.CreateSubKey(InternetSettings);
+            try
+            {
+                // HKLM's Lsa key is not there: each task reports it, and the next task still runs.
+                Shown shown = Run(null, "EnableFormSuggest", "DisableFormSuggest");
+
+                Assert.Equal("no", Registry.CurrentUser.OpenSubKey(IEMain).GetValue("Use FormSuggest"));
+                Assert.Equal("no", Registry.CurrentUser.OpenSubKey(IEMain).GetValue("FormSuggest Passwords"));
+                Assert.Equal("0", Registry.CurrentUser.OpenSubKey(InternetSettings).GetValue("Use FormSuggest"));
+                Assert.Equal(4, shown.Actions.Count);
+                Assert.Equal("FormSuggestEnable", shown.Actions[0]);
+                Assert.StartsWith("error: ", shown.Actions[1]);
+                Assert.Equal("FormSuggestDisable", shown.Actions[2]);
+                Assert.StartsWith("error: ", shown.Actions[3]);
+                Assert.Equal(2, shown.Progress);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(IEMain, false);
+                Registry.CurrentUser.DeleteSubKeyTree(InternetSettings, false);
+            }
+        }
+
+        [Fact]
+        public void ClosingTheDialogStopsTheTaskAndRunsNoFurtherOne()
+        {
+            using (Input input = NewInput())
+            {
+                string first = input.Write(OfficeRecent + "one/a.lnk", "a");
+                string second = input.Write(OfficeRecent + "two/b.lnk", "b");
+                Registry.CurrentUser.CreateSubKey(IEMain);
+                try
+                {
+                    Run(delegate(FileDeleter deleter, StatusDialog dialog)
+                    {
+                        deleter.FileDeleting += delegate(string path) { if (path.EndsWith(".lnk")) dialog.Close(); };
+                    }, "Recent", "EnableFormSuggest");
+
+                    Assert.True(File.Exists(first) != File.Exists(second));
+                    Assert.Null(Registry.CurrentUser.OpenSubKey(IEMain).GetValue("Use FormSuggest"));
+                }
+                finally
+                {
+                    Registry.CurrentUser.DeleteSubKeyTree(IEMain, false);
+                }
+            }
+        }
+
+        [Fact]
+        public void MemoryWindowReachesReadyAndClosesItself()
+        {
+            FileDeleter deleter;
+            bool memory;
+            Assert.Empty(Program.CreateTasks(new[] { "Memory" }, out deleter, out memory));
+            Assert.True(memory);
+
+            string stubs = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(stubs, "stubs/ipconfig")))
+                stubs = Path.GetDirectoryName(stubs.TrimEnd('/'));
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(stubs, "stubs") + ":" + Environment.GetEnvironmentVariable("PATH"));
+
+            frmMemoryClear form = new frmMemoryClear();
+            Control close = form.Controls.Find("cmdClose", false)[0];
+            Timer guard = new Timer { Interval = 30000 };
+            guard.Tick += delegate { form.Close(); };
+            guard.Start();
+            Stopwatch watch = Stopwatch.StartNew();
+            Application.Run(form);
+            guard.Stop();
+
+            Assert.Equal("Ready", close.Text);
+            Assert.InRange(watch.Elapsed.TotalSeconds, 7, 25);
+        }
+
+        [Fact]
+        public void UnknownWordOrNoJobRunsNothing()
+        {
+            FileDeleter deleter;
+            bool memory;
+            Assert.Null(Program.CreateTasks(new[] { "History", "Histroy" }, out deleter, out memory));
+            Assert.Null(Program.CreateTasks(new[] { "-x", "*.keep" }, out deleter, out memory));
+            Assert.Null(Program.CreateTasks(new string[0], out deleter, out memory));
+            Assert.False(memory);
+        }
+    }
+}

@@ -219,6 +219,29 @@ namespace SCleaner.Tests
         }
 
         [Fact]
+        public void BrowserHelperFindsOperasCacheAndProgramAndChromesCookies()
+        {
+            using (Input input = NewInput())
+            {
+                string cache = Path.Combine(input.Root, "cache4");
+                Directory.CreateDirectory(cache);
+                input.Write(@"cfg/Opera\profile/opera6.ini", "[User Prefs]\ncache directory4=" + cache + "\n");
+                string cookies = input.Write(@"data/Google\Chrome\User Data\Default\Cookies", "c");
+                Registry.CurrentUser.CreateSubKey(@"Software\Opera Software").SetValue("Last Directory3", "/opt/opera");
+                try
+                {
+                    Assert.Equal(cache, BrowserHelper.GetOperaTempDirectory());
+                    Assert.Equal(cookies, BrowserHelper.GetChromeCookieFile());
+                    Assert.Equal("/opt/opera/opera.exe", BrowserHelper.GetOperaFileName());
+                }
+                finally
+                {
+                    Registry.CurrentUser.DeleteSubKeyTree(@"Software\Opera Software", false);
+                }
+            }
+        }
+
+        [Fact]
         public void UnknownWordOrNoJobRunsNothing()
         {
             FileDeleter deleter;

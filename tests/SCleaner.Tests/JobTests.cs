@@ -22,6 +22,7 @@ namespace SCleaner.Tests
         const string OfficeMru = @"Software\Microsoft\Office\12.0\Word\File MRU";
         const string IEMain = @"Software\Microsoft\Internet Explorer\Main";
         const string InternetSettings = @"Software\Microsoft\Windows\CurrentVersion\Internet Settings";
+        const string Lsa = @"SYSTEM\CurrentControlSet\Control\Lsa";
         const string OfficeRecent = @"cfg/Microsoft\Office\Zuletzt verwendet\/";
 
         /// <summary>What the status dialog showed when it closed.</summary>
@@ -159,9 +160,17 @@ namespace SCleaner.Tests
                 Assert.Equal("FormSuggestDisable", shown.Actions[2]);
                 Assert.StartsWith("error: ", shown.Actions[3]);
                 Assert.Equal(2, shown.Progress);
+
+                // With the Lsa key there, disabling stores no domain credentials (DWORD 1), enabling stores them (0).
+                Registry.LocalMachine.CreateSubKey(Lsa);
+                Assert.Equal(new[] { "FormSuggestDisable" }, Run(null, "DisableFormSuggest").Actions);
+                Assert.Equal(1, Registry.LocalMachine.OpenSubKey(Lsa).GetValue("DisableDomainCreds"));
+                Assert.Equal(new[] { "FormSuggestEnable" }, Run(null, "EnableFormSuggest").Actions);
+                Assert.Equal(0, Registry.LocalMachine.OpenSubKey(Lsa).GetValue("DisableDomainCreds"));
             }
             finally
             {
+                Registry.LocalMachine.DeleteSubKeyTree(Lsa, false);
                 Registry.CurrentUser.DeleteSubKeyTree(IEMain, false);
                 Registry.CurrentUser.DeleteSubKeyTree(InternetSettings, false);
             }

@@ -49,7 +49,7 @@ namespace SCleaner.Cleaning
             try
             {
                 key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Lsa", true);
-                key.SetValue("DisableDomainCreds", "0");
+                key.SetValue("DisableDomainCreds", 1);
             }
             catch (System.Exception e)
             {

@@ -48,7 +48,7 @@ namespace SCleaner.Cleaning
             try
             {
                 key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Lsa", true);
-                key.SetValue("DisableDomainCreds", "1");
+                key.SetValue("DisableDomainCreds", 0);
             }
             catch (System.Exception e)
             {

@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using SCleaner.Cleaning;
@@ -225,6 +226,17 @@ namespace SCleaner.Tests
 
             Assert.Equal("Ready", close.Text);
             Assert.InRange(watch.Elapsed.TotalSeconds, 7, 25);
+
+            // Mono reads free RAM as 0: hand the window 64 MB free and count what its fill loop allocates.
+            using (frmMemoryClear window = new frmMemoryClear())
+            {
+                BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+                typeof(frmMemoryClear).GetField("_dblAvailaibleBytes", own).SetValue(window, 64e6);
+                MethodInfo allocated = typeof(GC).GetMethod("GetAllocatedBytesForCurrentThread");
+                long before = (long)allocated.Invoke(null, null);
+                typeof(frmMemoryClear).GetMethod("Optimize", own).Invoke(window, null);
+                Assert.InRange((long)allocated.Invoke(null, null) - before, 64e6, 72e6);
+            }
         }
 
         [Fact]

@@ -310,7 +310,7 @@ namespace SCleaner
 
                 try
                 {
-                    LstAllocation.Add(new string('\xFF', BLOCK_SIZE));
+                    LstAllocation.Add(new string('\xFF', BLOCK_SIZE / 2));
                     _dblOptimized += 64000;
                     I++;
                 }

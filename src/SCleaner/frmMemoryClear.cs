@@ -39,8 +39,8 @@ namespace SCleaner
         internal System.Windows.Forms.ProgressBar ProgressBar2;
         internal System.Windows.Forms.ProgressBar ProcessIndicatorCleanUp;
         internal System.Windows.Forms.Label lblCleaned;
-        internal System.Windows.Forms.Label lblOptimzed;
-        internal System.Windows.Forms.Label LblMaxPhyicalRam;
+        internal System.Windows.Forms.Label lblOptimized;
+        internal System.Windows.Forms.Label lblMaxPhysicalRam;
         internal System.Windows.Forms.Label lblProgressCleanUp;
         internal System.Windows.Forms.Label Label2;
         internal System.Windows.Forms.Label Label1;
@@ -59,8 +59,8 @@ namespace SCleaner
             this.ProgressBar2 = new System.Windows.Forms.ProgressBar();
             this.ProcessIndicatorCleanUp = new System.Windows.Forms.ProgressBar();
             this.lblCleaned = new System.Windows.Forms.Label();
-            this.lblOptimzed = new System.Windows.Forms.Label();
-            this.LblMaxPhyicalRam = new System.Windows.Forms.Label();
+            this.lblOptimized = new System.Windows.Forms.Label();
+            this.lblMaxPhysicalRam = new System.Windows.Forms.Label();
             this.lblProgressCleanUp = new System.Windows.Forms.Label();
             this.Label2 = new System.Windows.Forms.Label();
             this.Label1 = new System.Windows.Forms.Label();
@@ -72,13 +72,13 @@ namespace SCleaner
             // tmrClose
             // 
             this.tmrClose.Interval = 8000;
-            this.tmrClose.Tick += new System.EventHandler(this.tmrClose_Tick_1);
+            this.tmrClose.Tick += new System.EventHandler(this.tmrClose_Tick);
             // 
             // Timer1
             // 
             this.Timer1.Enabled = true;
             this.Timer1.Interval = 250;
-            this.Timer1.Tick += new System.EventHandler(this.Timer1_Tick_1);
+            this.Timer1.Tick += new System.EventHandler(this.Timer1_Tick);
             // 
             // ProcessIndicatorOptimize
             // 
@@ -129,27 +129,27 @@ namespace SCleaner
             this.lblCleaned.Text = "0 MB";
             this.lblCleaned.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
-            // lblOptimzed
+            // lblOptimized
             // 
-            this.lblOptimzed.BackColor = System.Drawing.SystemColors.Control;
-            this.lblOptimzed.ForeColor = System.Drawing.SystemColors.WindowText;
-            this.lblOptimzed.Location = new System.Drawing.Point(445, 53);
-            this.lblOptimzed.Name = "lblOptimzed";
-            this.lblOptimzed.Size = new System.Drawing.Size(57, 13);
-            this.lblOptimzed.TabIndex = 11;
-            this.lblOptimzed.Text = "0 MB";
-            this.lblOptimzed.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            this.lblOptimized.BackColor = System.Drawing.SystemColors.Control;
+            this.lblOptimized.ForeColor = System.Drawing.SystemColors.WindowText;
+            this.lblOptimized.Location = new System.Drawing.Point(445, 53);
+            this.lblOptimized.Name = "lblOptimized";
+            this.lblOptimized.Size = new System.Drawing.Size(57, 13);
+            this.lblOptimized.TabIndex = 11;
+            this.lblOptimized.Text = "0 MB";
+            this.lblOptimized.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
-            // LblMaxPhyicalRam
+            // lblMaxPhysicalRam
             // 
-            this.LblMaxPhyicalRam.BackColor = System.Drawing.SystemColors.Control;
-            this.LblMaxPhyicalRam.ForeColor = System.Drawing.SystemColors.WindowText;
-            this.LblMaxPhyicalRam.Location = new System.Drawing.Point(445, 10);
-            this.LblMaxPhyicalRam.Name = "LblMaxPhyicalRam";
-            this.LblMaxPhyicalRam.Size = new System.Drawing.Size(57, 13);
-            this.LblMaxPhyicalRam.TabIndex = 1;
-            this.LblMaxPhyicalRam.Text = "0 MB";
-            this.LblMaxPhyicalRam.TextAlign = System.Drawing.ContentAlignment.TopRight;
+            this.lblMaxPhysicalRam.BackColor = System.Drawing.SystemColors.Control;
+            this.lblMaxPhysicalRam.ForeColor = System.Drawing.SystemColors.WindowText;
+            this.lblMaxPhysicalRam.Location = new System.Drawing.Point(445, 10);
+            this.lblMaxPhysicalRam.Name = "lblMaxPhysicalRam";
+            this.lblMaxPhysicalRam.Size = new System.Drawing.Size(57, 13);
+            this.lblMaxPhysicalRam.TabIndex = 1;
+            this.lblMaxPhysicalRam.Text = "0 MB";
+            this.lblMaxPhysicalRam.TextAlign = System.Drawing.ContentAlignment.TopRight;
             // 
             // lblProgressCleanUp
             // 
@@ -229,8 +229,8 @@ namespace SCleaner
             this.Controls.Add(this.ProgressBar2);
             this.Controls.Add(this.ProcessIndicatorCleanUp);
             this.Controls.Add(this.lblCleaned);
-            this.Controls.Add(this.lblOptimzed);
-            this.Controls.Add(this.LblMaxPhyicalRam);
+            this.Controls.Add(this.lblOptimized);
+            this.Controls.Add(this.lblMaxPhysicalRam);
             this.Controls.Add(this.lblProgressCleanUp);
             this.Controls.Add(this.Label2);
             this.Controls.Add(this.Label1);
@@ -243,8 +243,8 @@ namespace SCleaner
             this.Name = "frmMemoryClear";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "SCleaner - Cleaning memory";
-            this.Load += new System.EventHandler(this.frmMain_Load);
-            this.Closing += new System.ComponentModel.CancelEventHandler(this.frmMain_Closing);
+            this.Load += new System.EventHandler(this.frmMemoryClear_Load);
+            this.Closing += new System.ComponentModel.CancelEventHandler(this.frmMemoryClear_Closing);
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -252,8 +252,8 @@ namespace SCleaner
         double _dblMemSize;
         private double _dblCleaned;
         private double _dblOptimized;
-        private double _dblAvailaibleBytes;
-        private double _dblAvailableKBytes;
+        private double _dblAvailableBytes;
+        private double _dblAvailableMBytes;
         bool _bBreak;
 
         void Optimize()
@@ -287,7 +287,7 @@ namespace SCleaner
             bool Block = true;
 
             _with1.Visible = true;
-            _with1.Maximum = (int)(_dblAvailaibleBytes * (double)1 / BLOCK_SIZE);
+            _with1.Maximum = (int)(_dblAvailableBytes * (double)1 / BLOCK_SIZE);
             _with1.Value = 0;
             string bytesToN = null;
             string bytesTo0 = null;
@@ -322,7 +322,7 @@ namespace SCleaner
                 }
 
                 //end the loop once the available amount of RAM has been allocated
-                if (_dblOptimized >= _dblAvailaibleBytes)
+                if (_dblOptimized >= _dblAvailableBytes)
                 {
                     break;
                 }
@@ -405,21 +405,21 @@ namespace SCleaner
                 double dblAvailPerc = 0;
                 double dblTotalPhys = 0;
 
-                GetRAMInfo(ref dblTotalPhys, ref _dblAvailaibleBytes);
+                GetRAMInfo(ref dblTotalPhys, ref _dblAvailableBytes);
 
                 dblphys = dblTotalPhys * (double)1 / 1024 / 1024;
 
-                _dblAvailableKBytes = _dblAvailaibleBytes * (double)1 / 1024 / 1024;
-                dblAvailPerc = Math.Floor(_dblAvailableKBytes * (double)1 / dblphys * 100);
+                _dblAvailableMBytes = _dblAvailableBytes * (double)1 / 1024 / 1024;
+                dblAvailPerc = Math.Floor(_dblAvailableMBytes * (double)1 / dblphys * 100);
 
 
                 ProgressBar1.Value = (int)dblAvailPerc;
-                lblavailableRAM.Text = _dblAvailableKBytes.ToString("#0") + " MB";
+                lblavailableRAM.Text = _dblAvailableMBytes.ToString("#0") + " MB";
 
                 double dblUsedPhys = 0;
 
                 dblUsedPhys = dblTotalPhys * (double)1 / 1024 / 1024;
-                LblMaxPhyicalRam.Text = dblUsedPhys.ToString("#0") + " MB";
+                lblMaxPhysicalRam.Text = dblUsedPhys.ToString("#0") + " MB";
 
 
                 ProgressBar2.Value = 100;
@@ -427,14 +427,14 @@ namespace SCleaner
 
 
                 _dblMemSize = dblTotalPhys;
-                lblOptimzed.Text = ((_dblOptimized * (double)1) / 1024 / 1024).ToString("#0") + " MB";
+                lblOptimized.Text = ((_dblOptimized * (double)1) / 1024 / 1024).ToString("#0") + " MB";
                 lblCleaned.Text = ((_dblCleaned * (double)1) / 1024 / 1024).ToString("#0") + " MB";
             }
             catch
             {
             }
         }
-        private void frmMain_Load(System.Object sender, System.EventArgs e)
+        private void frmMemoryClear_Load(System.Object sender, System.EventArgs e)
         {
 
             GetMemoryStatus();
@@ -448,7 +448,7 @@ namespace SCleaner
             Application.DoEvents();
 
         }
-        private void frmMain_Closing(System.Object sender, System.ComponentModel.CancelEventArgs e)
+        private void frmMemoryClear_Closing(System.Object sender, System.ComponentModel.CancelEventArgs e)
         {
             short Cancel = 0;
             Form_QueryUnload(Cancel, 0);
@@ -458,10 +458,6 @@ namespace SCleaner
             }
         }
 
-        private void tmrClose_Tick(System.Object sender, System.EventArgs e)
-        {
-            this.Close();
-        }
         public void GetRAMInfo(ref double dbltotal, ref double dblAvail)
         {
             try
@@ -488,31 +484,26 @@ namespace SCleaner
             }
         }
 
-        bool Timer1_Tick_bEinmal;
+        bool _bOptimizeStarted;
 
-        private void Timer1_Tick_1(object sender, EventArgs e)
+        private void Timer1_Tick(object sender, EventArgs e)
         {
             GetMemoryStatus();
             {
                 Application.DoEvents();
             }
-            if (Timer1_Tick_bEinmal)
+            if (_bOptimizeStarted)
             {
             }
             else
             {
-                Timer1_Tick_bEinmal = true;
+                _bOptimizeStarted = true;
                 Optimize();
             }
         }
 
 
-        private void Command1_Click_1(object sender, EventArgs e)
-        {
-            this.Close();
-        }
-
-        private void tmrClose_Tick_1(object sender, EventArgs e)
+        private void tmrClose_Tick(object sender, EventArgs e)
         {
             this.Close();
         }

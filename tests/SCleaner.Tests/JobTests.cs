@@ -231,7 +231,7 @@ namespace SCleaner.Tests
             using (frmMemoryClear window = new frmMemoryClear())
             {
                 BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
-                typeof(frmMemoryClear).GetField("_dblAvailaibleBytes", own).SetValue(window, 64e6);
+                typeof(frmMemoryClear).GetField("_dblAvailableBytes", own).SetValue(window, 64e6);
                 MethodInfo allocated = typeof(GC).GetMethod("GetAllocatedBytesForCurrentThread");
                 long before = (long)allocated.Invoke(null, null);
                 typeof(frmMemoryClear).GetMethod("Optimize", own).Invoke(window, null);

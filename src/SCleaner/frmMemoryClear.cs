@@ -259,7 +259,6 @@ namespace SCleaner
         void Optimize()
         {
 
-            int I;
             System.Collections.Generic.List<string> LstAllocation = new System.Collections.Generic.List<string>();
             GC.Collect();
             GC.WaitForPendingFinalizers();
@@ -282,22 +281,18 @@ namespace SCleaner
             }
 
 
-            var _with1 = ProcessIndicatorOptimize;
-            I = 0;
-            bool Block = true;
+            int blockCount = 0;
 
-            _with1.Visible = true;
-            _with1.Maximum = (int)(_dblAvailableBytes * (double)1 / BLOCK_SIZE);
-            _with1.Value = 0;
-            string bytesToN = null;
-            string bytesTo0 = null;
-            bytesToN = new string('\xFF', BLOCK_SIZE);
-            bytesTo0 = new string('\0', BLOCK_SIZE);
+            ProcessIndicatorOptimize.Visible = true;
+            ProcessIndicatorOptimize.Maximum = (int)(_dblAvailableBytes / BLOCK_SIZE);
+            ProcessIndicatorOptimize.Value = 0;
+            string bytesToN = new string('\xFF', BLOCK_SIZE);
+            string bytesTo0 = new string('\0', BLOCK_SIZE);
             _dblOptimized = 0;
 
             // allocate the maximum available memory
 
-            while (Block)
+            while (true)
             {
                 if (_bBreak)
                 {
@@ -311,8 +306,8 @@ namespace SCleaner
                 try
                 {
                     LstAllocation.Add(new string('\xFF', BLOCK_SIZE / 2));
-                    _dblOptimized += 64000;
-                    I++;
+                    _dblOptimized += BLOCK_SIZE;
+                    blockCount++;
                 }
 
                 catch
@@ -327,7 +322,7 @@ namespace SCleaner
                     break;
                 }
 
-                if (I % 128 == 0)
+                if (blockCount % 128 == 0)
                 {
                     Application.DoEvents();
                 }
@@ -340,7 +335,7 @@ namespace SCleaner
 
 
 
-            ProcessIndicatorCleanUp.Maximum = I;
+            ProcessIndicatorCleanUp.Maximum = blockCount;
             ProcessIndicatorCleanUp.Value = 0;
 
 
@@ -349,12 +344,9 @@ namespace SCleaner
 
             int i = 0;
 
-            while (i < I)
+            while (i < blockCount)
             {
-                if (ProcessIndicatorCleanUp.Value == ProcessIndicatorCleanUp.Maximum - 1)
-                {
-                }
-                else
+                if (ProcessIndicatorCleanUp.Value != ProcessIndicatorCleanUp.Maximum - 1)
                 {
                     ProcessIndicatorCleanUp.Value += 1;
                 }
@@ -363,7 +355,7 @@ namespace SCleaner
                     LstAllocation[i] = bytesTo0;
                     LstAllocation[i] = bytesToN;
                     LstAllocation[i] = null;
-                    _dblCleaned += 64000;
+                    _dblCleaned += BLOCK_SIZE;
                 }
                 if (i % 128 == 0)
                 {
@@ -401,25 +393,20 @@ namespace SCleaner
                 {
                     return;
                 }
-                double dblphys = 0;
-                double dblAvailPerc = 0;
                 double dblTotalPhys = 0;
 
                 GetRAMInfo(ref dblTotalPhys, ref _dblAvailableBytes);
 
-                dblphys = dblTotalPhys * (double)1 / 1024 / 1024;
+                double dblphys = dblTotalPhys / 1024 / 1024;
 
-                _dblAvailableMBytes = _dblAvailableBytes * (double)1 / 1024 / 1024;
-                dblAvailPerc = Math.Floor(_dblAvailableMBytes * (double)1 / dblphys * 100);
+                _dblAvailableMBytes = _dblAvailableBytes / 1024 / 1024;
+                double dblAvailPerc = Math.Floor(_dblAvailableMBytes / dblphys * 100);
 
 
                 ProgressBar1.Value = (int)dblAvailPerc;
                 lblavailableRAM.Text = _dblAvailableMBytes.ToString("#0") + " MB";
 
-                double dblUsedPhys = 0;
-
-                dblUsedPhys = dblTotalPhys * (double)1 / 1024 / 1024;
-                lblMaxPhysicalRam.Text = dblUsedPhys.ToString("#0") + " MB";
+                lblMaxPhysicalRam.Text = dblphys.ToString("#0") + " MB";
 
 
                 ProgressBar2.Value = 100;
@@ -427,8 +414,8 @@ namespace SCleaner
 
 
                 _dblMemSize = dblTotalPhys;
-                lblOptimized.Text = ((_dblOptimized * (double)1) / 1024 / 1024).ToString("#0") + " MB";
-                lblCleaned.Text = ((_dblCleaned * (double)1) / 1024 / 1024).ToString("#0") + " MB";
+                lblOptimized.Text = (_dblOptimized / 1024 / 1024).ToString("#0") + " MB";
+                lblCleaned.Text = (_dblCleaned / 1024 / 1024).ToString("#0") + " MB";
             }
             catch
             {
@@ -462,8 +449,7 @@ namespace SCleaner
         {
             try
             {
-                PerformanceCounter PC = default(PerformanceCounter);
-                PC = new PerformanceCounter("Memory", "Available Bytes");
+                PerformanceCounter PC = new PerformanceCounter("Memory", "Available Bytes");
                 long AvailableRAM = Convert.ToInt64(PC.NextValue());
                 dblAvail = AvailableRAM;
 
@@ -489,13 +475,8 @@ namespace SCleaner
         private void Timer1_Tick(object sender, EventArgs e)
         {
             GetMemoryStatus();
-            {
-                Application.DoEvents();
-            }
-            if (_bOptimizeStarted)
-            {
-            }
-            else
+            Application.DoEvents();
+            if (!_bOptimizeStarted)
             {
                 _bOptimizeStarted = true;
                 Optimize();

@@ -14,7 +14,7 @@ namespace SCleaner.Cleaning
         
         public History(FileDeleter deleter,string[] exceptions) : base(deleter)
         {
-            this._exeptions = exceptions;
+            this._exceptions = exceptions;
         }
 
         protected override void DoTask()
@@ -57,11 +57,11 @@ namespace SCleaner.Cleaning
             this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Windows\CurrentVersion\Explorer\WordWheelQuery");      
             this.TryDeleteSubKeyTree(localKey, @"Software\7-Zip\FM");
 
-            bool ok = true;
-            for (int index = 0; index < this._exeptions.Length; index++) {
-                if (this._exeptions[index].ToLower().Trim() == "ms office") ok = false;
+            bool cleanOffice = true;
+            for (int index = 0; index < this._exceptions.Length; index++) {
+                if (this._exceptions[index].ToLower().Trim() == "ms office") cleanOffice = false;
             }
-            if (ok)
+            if (cleanOffice)
             {
                 this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Office\8.0\Excel\Recent Files");
                 this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Office\8.0\Publisher\Recent Files");
@@ -164,9 +164,8 @@ namespace SCleaner.Cleaning
             List<string> profileFiles = BrowserHelper.GetNetscapeMozillaProfileFiles();
             try
             {
-                foreach (string sFile in profileFiles)
+                foreach (string file in profileFiles)
                 {
-                    string file = sFile;
                     string filelower = file.ToLower();
                     if (filelower.EndsWith("prefs.js") && File.Exists(filelower))
                     {
@@ -256,17 +255,15 @@ namespace SCleaner.Cleaning
             // Clear google chrome
             base.CallCleanEvent(CleanTaskInfo.HistoryChrome);
             List<string> historyFiles = BrowserHelper.GetChromeHistoryFiles();
-            foreach (string sFile in historyFiles) {
-                string file = sFile;                
+            foreach (string file in historyFiles) {
                 FileDeleter.DeleteFile(file);
             }
 
             // Clear google Chrome cache
             base.CallCleanEvent(CleanTaskInfo.CacheChrome);
             List<string> cacheFiles = BrowserHelper.GetChromeCacheFiles();
-            foreach (string sFile in cacheFiles)
+            foreach (string file in cacheFiles)
             {
-                string file = sFile;
                 FileDeleter.DeleteFile(file);
             }
 
@@ -322,6 +319,6 @@ namespace SCleaner.Cleaning
             return base.IsRunning;
         }
 
-        private string[] _exeptions;
+        private string[] _exceptions;
     }
 }

@@ -48,9 +48,9 @@ namespace SCleaner.Cleaning
       FileDeleter.DeleteFile(Path.Combine(operapath,"profile\\opera.dir"));
       FileDeleter.DeleteFile(Path.Combine(operapath,"profile\\urlwarn.Dir"));
       
-      string s1 = Path.Combine(operapath, "sessions\\autosave.win");
-      if (File.Exists(s1)) {
-        string[] lines = File.ReadAllLines(s1);
+      string autosave = Path.Combine(operapath, "sessions\\autosave.win");
+      if (File.Exists(autosave)) {
+        string[] lines = File.ReadAllLines(autosave);
           List<string> newlines = new List<string>();
           bool skip = false;
           for (int i = 0; i < lines.Length; i++) {
@@ -58,7 +58,7 @@ namespace SCleaner.Cleaning
             if (lines[i].Contains("[") && lines[i].Contains("history")) skip = true;
             if (!skip) newlines.Add(lines[i]);
           }
-          File.WriteAllLines(s1, newlines.ToArray());
+          File.WriteAllLines(autosave, newlines.ToArray());
       }
       
 
@@ -76,23 +76,17 @@ namespace SCleaner.Cleaning
         Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
         @"Microsoft\Office\Zuletzt verwendet\"));
 
-      string s2 = Path.Combine(operapath,"global.dat");
-      FileDeleter.DeleteFile(s2);
+      FileDeleter.DeleteFile(Path.Combine(operapath,"global.dat"));
       
-      string s3 = Path.Combine(operapath,"vlink4.dat");
-      FileDeleter.DeleteFile(s3);
+      FileDeleter.DeleteFile(Path.Combine(operapath,"vlink4.dat"));
       
-      string s4 = Path.Combine(operapath,"download.dat");
-      FileDeleter.DeleteFile(s4);
+      FileDeleter.DeleteFile(Path.Combine(operapath,"download.dat"));
 
-      string s5 = Path.Combine(operapath,"profile\\global.dat");
-      FileDeleter.DeleteFile(s5);
+      FileDeleter.DeleteFile(Path.Combine(operapath,"profile\\global.dat"));
       
-      string s6 = Path.Combine(operapath,"profile\\vlink4.dat");
-      FileDeleter.DeleteFile(s6);
+      FileDeleter.DeleteFile(Path.Combine(operapath,"profile\\vlink4.dat"));
       
-      string s7 = Path.Combine(operapath,"profile\\download.dat"); 
-      FileDeleter.DeleteFile(s7);
+      FileDeleter.DeleteFile(Path.Combine(operapath,"profile\\download.dat"));
 
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Text.RegularExpressions; //*Needed for CheckForException
 
 namespace SCleaner.Cleaning
@@ -8,32 +7,7 @@ namespace SCleaner.Cleaning
     public class FileDeleter
     {
         public delegate void FileDeletingEvent(string filename);
-        private FileDeletingEvent fileDeleting;
-        public event FileDeletingEvent FileDeleting
-        {
-            add
-            {
-                FileDeletingEvent fd;
-                FileDeletingEvent fdOld;
-                do
-                {
-                    fdOld = fileDeleting;
-                    fd = (FileDeletingEvent)Delegate.Combine(fdOld, value);
-                }
-                while (Interlocked.CompareExchange(ref fileDeleting, fd, fdOld) != fdOld);
-            }
-            remove
-            {
-                FileDeletingEvent fd;
-                FileDeletingEvent fdOld;
-                do
-                {
-                    fdOld = fileDeleting;
-                    fd = (FileDeletingEvent)Delegate.Remove(fdOld, value);
-                }
-                while (Interlocked.CompareExchange(ref fileDeleting, fd, fdOld) != fdOld);
-            }
-        }
+        public event FileDeletingEvent FileDeleting;
 
         private WipeFileBase wipeFileBase = null;
         public WipeFileBase WipeFileBase
@@ -116,8 +90,8 @@ namespace SCleaner.Cleaning
         public void DeleteFile(string filename)
         {
             // raise FileDeleting
-            if (fileDeleting != null)
-                fileDeleting(filename);
+            if (FileDeleting != null)
+                FileDeleting(filename);
 
             try
             {

@@ -55,7 +55,7 @@ namespace SCleaner.Tests
                 string seen = Path.Combine(input.Root, "notes.seen");
                 Input.Link("", wiped, seen);
 
-                FileDeleter deleter = new FileDeleter(new RandomOverwrite(), new[] { "*.KEEP" });
+                FileDeleter deleter = new FileDeleter(new RandomOverwrite(), new[] { "*.KEEP", "*.txt?" });
                 List<string> deleting = new List<string>();
                 deleter.FileDeleting += deleting.Add;
                 deleter.DeleteFile(kept);

@@ -55,7 +55,7 @@ namespace SCleaner.Cleaning
             pattern = Regex.Escape(pattern);
             // replace wildcards with regex equivalents
             pattern = pattern.Replace("\\*", ".*");
-            pattern = pattern.Replace("\\?", ".?");
+            pattern = pattern.Replace("\\?", ".");
             // anchor it
             pattern = "^" + pattern + "\\z";
             return pattern;

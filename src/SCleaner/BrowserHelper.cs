@@ -15,7 +15,11 @@ namespace SCleaner
           case "firefox":
           case "opera":
           case "iexplore":
-            p.Kill();
+            try {
+              p.Kill();
+            }
+            catch {
+            }
             break;
         }
       }
@@ -44,9 +48,10 @@ namespace SCleaner
     {
       string path2 = @"htmlfile\shell\open\command";
       Microsoft.Win32.RegistryKey rkey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(path2, false);
-      string s = (string)rkey.GetValue(null, null);
+      if (rkey == null) return string.Empty;
+      string s = (string)rkey.GetValue(null, string.Empty);
       string path;
-      path = s.Split(new char[] { '"' })[1];
+      path = s.Trim('"').Split(new char[] { '"' })[0];
       return path;
     }
 
@@ -117,7 +122,7 @@ namespace SCleaner
       rkey = rkey.OpenSubKey(@"Software\AmericaOnline\AmericaOnline\CurrentVersion");
       string path = string.Empty;
 
-      if (rkey != null) path = rkey.GetValue("AppPath") as string;
+      if (rkey != null) path = rkey.GetValue("AppPath") as string ?? string.Empty;
 
       if (path.EndsWith(";")) {
         path = path.TrimEnd(';');

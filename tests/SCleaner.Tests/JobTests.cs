@@ -24,6 +24,10 @@ namespace SCleaner.Tests
         const string IEMain = @"Software\Microsoft\Internet Explorer\Main";
         const string InternetSettings = @"Software\Microsoft\Windows\CurrentVersion\Internet Settings";
         const string Lsa = @"SYSTEM\CurrentControlSet\Control\Lsa";
+        const string BagMru = @"Software\Microsoft\Windows\Shell\BagMRU";
+        const string RemoteDesktop = @"Software\Microsoft\Terminal Server Client\Default";
+        const string Aol = @"Software\AmericaOnline\AmericaOnline\CurrentVersion";
+        const string HtmlCommand = @"htmlfile\shell\open\command";
         const string OfficeRecent = @"cfg/Microsoft\Office\Zuletzt verwendet\/";
 
         /// <summary>What the status dialog showed when it closed.</summary>
@@ -130,8 +134,16 @@ namespace SCleaner.Tests
                 string top = input.Write(OfficeRecent + "letter.lnk", "l");
                 string recent = input.Write(OfficeRecent + "sub/letter.lnk", "l");
                 string kept = input.Write(OfficeRecent + "sub/letter.keep", "k");
-
-                Run(null, "Recent", "-x", "*.keep");
+                // AOL's key without its AppPath: there are no AOL files to find, and the task goes on.
+                Registry.LocalMachine.CreateSubKey(Aol).SetValue("Version", "9.0");
+                try
+                {
+                    Run(null, "Recent", "-x", "*.keep");
+                }
+                finally
+                {
+                    Registry.LocalMachine.DeleteSubKeyTree(@"Software\AmericaOnline", false);
+                }
 
                 Assert.False(File.Exists(global));
                 Assert.False(File.Exists(operaDir));
@@ -254,10 +266,15 @@ namespace SCleaner.Tests
                     Assert.Equal(cache, BrowserHelper.GetOperaTempDirectory());
                     Assert.Equal(cookies, BrowserHelper.GetChromeCookieFile());
                     Assert.Equal("/opt/opera/opera.exe", BrowserHelper.GetOperaFileName());
+                    // No html file command gives no IE path; an unquoted one is read as it stands.
+                    Assert.Equal(string.Empty, BrowserHelper.GetIEDirectory());
+                    Registry.ClassesRoot.CreateSubKey(HtmlCommand).SetValue(null, @"C:\IE\iexplore.exe");
+                    Assert.Equal(@"C:\IE\iexplore.exe", BrowserHelper.GetIEDirectory());
                 }
                 finally
                 {
                     Registry.CurrentUser.DeleteSubKeyTree(@"Software\Opera Software", false);
+                    Registry.ClassesRoot.DeleteSubKeyTree("htmlfile", false);
                 }
             }
         }

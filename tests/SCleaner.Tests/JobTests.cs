@@ -79,6 +79,15 @@ namespace SCleaner.Tests
             }
         }
 
+        /// <summary>Whether this process still holds the file open.</summary>
+        static bool IsOpen(string file)
+        {
+            Process ls = Process.Start(new ProcessStartInfo("ls", "-l /proc/" + Process.GetCurrentProcess().Id + "/fd") { UseShellExecute = false, RedirectStandardOutput = true });
+            string fds = ls.StandardOutput.ReadToEnd();
+            ls.WaitForExit();
+            return fds.Contains(file);
+        }
+
         [Fact]
         public void HistoryCleansRegistryFirefoxAndChrome()
         {
@@ -86,6 +95,8 @@ namespace SCleaner.Tests
             {
                 Registry.CurrentUser.CreateSubKey(RunMru).SetValue("a", "cmd");
                 Registry.CurrentUser.CreateSubKey(OfficeMru).SetValue("Item 1", "letter.doc");
+                Registry.CurrentUser.CreateSubKey(BagMru).SetValue("0", "folder");
+                Registry.CurrentUser.CreateSubKey(RemoteDesktop).SetValue("MRU0", "server.example");
                 string prefs = input.Write(@"cfg/Mozilla\Firefox\Profiles/ab.default/prefs.js", "user_pref(\"browser.sessionstore.enabled\", true);");
                 Input.Link("-s", @"Mozilla\Firefox\Profiles", Path.Combine(input.Root, @"cfg/mozilla\firefox\profiles"));
                 string places = prefs.Replace("prefs.js", "places.sqlite");
@@ -96,21 +107,30 @@ namespace SCleaner.Tests
                         + "CREATE TABLE moz_bookmarks(id INTEGER PRIMARY KEY, fk); CREATE TABLE moz_favicons(id INTEGER PRIMARY KEY); CREATE TABLE moz_anno_attributes(id INTEGER PRIMARY KEY, name);"
                         + "CREATE TABLE moz_annos(id INTEGER PRIMARY KEY, place_id, anno_attribute_id, mime_type, content, flags, expiration, type, dateAdded, lastModified);"
                         + "CREATE TABLE moz_items_annos(id INTEGER PRIMARY KEY, item_id, anno_attribute_id, mime_type, content, flags, expiration, type, dateAdded, lastModified);"
-                        + "CREATE TABLE moz_inputhistory(place_id, input); INSERT INTO moz_places VALUES(1, 'http://a.example/', NULL); INSERT INTO moz_historyvisits VALUES(1, 1);", conn).ExecuteNonQuery();
+                        + "CREATE TABLE moz_inputhistory(place_id, input); INSERT INTO moz_places VALUES(1, 'http://a.example/', NULL); INSERT INTO moz_places VALUES(2, 'place:sort=8', NULL); INSERT INTO moz_historyvisits VALUES(1, 1);", conn).ExecuteNonQuery();
                 }
+                // A second profile whose database is damaged: it is reported, and the first profile is still cleaned.
+                input.Write(@"cfg/Mozilla\Firefox\Profiles/zz.broken/prefs.js", "");
+                string broken = input.Write(@"cfg/Mozilla\Firefox\Profiles/zz.broken/places.sqlite", "no database");
                 string chrome = input.Write(@"data/Google\Chrome\User Data\Default\/History", "visits");
                 try
                 {
                     Shown shown = Run(null, "history", "-x", "ms office");
 
                     Assert.Null(Registry.CurrentUser.OpenSubKey(RunMru));
+                    Assert.Null(Registry.CurrentUser.OpenSubKey(BagMru));
+                    Assert.Null(Registry.CurrentUser.OpenSubKey(RemoteDesktop)?.GetValue("MRU0"));
                     Assert.NotNull(Registry.CurrentUser.OpenSubKey(OfficeMru));
                     Assert.Contains("(\"browser.sessionstore.enabled\", false)", File.ReadAllText(prefs));
                     Assert.Equal(0, Count(places, "moz_historyvisits"));
-                    Assert.Equal(0, Count(places, "moz_places"));
+                    Assert.Equal(1, Count(places, "moz_places WHERE url = 'place:sort=8'"));
+                    Assert.Equal(1, Count(places, "moz_places"));
+                    Assert.False(IsOpen(broken));
                     Assert.False(File.Exists(chrome));
                     Assert.Contains(chrome, shown.Log);
-                    Assert.Equal(new[] { "HistorySeveral", "HistoryTypedUrls", "HistoryMozilla", "HistoryChrome", "CacheChrome" }, shown.Actions);
+                    Assert.Equal(new[] { "HistorySeveral", "HistoryTypedUrls", "HistoryMozilla", "HistoryChrome", "CacheChrome" }, shown.Actions.GetRange(0, 5));
+                    Assert.Equal(6, shown.Actions.Count);
+                    Assert.StartsWith("error: ", shown.Actions[5]);
                     Assert.Equal(1, shown.Progress);
 
                     Run(null, "History");
@@ -119,6 +139,7 @@ namespace SCleaner.Tests
                 finally
                 {
                     Registry.CurrentUser.DeleteSubKeyTree(OfficeMru, false);
+                    Registry.CurrentUser.DeleteSubKeyTree(RemoteDesktop, false);
                 }
             }
         }

@@ -146,11 +146,11 @@ namespace SCleaner.Cleaning
             this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Search Assistant\ACMru\5001");
             this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Search Assistant\ACMru\5647");
             this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Windows\CurrentVersion\Explorer\RecentDocs");
-            this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Terminal Server Client\Default [MRUnumber]");
+            this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Terminal Server Client\Default");
             this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Windows\CurrentVersion\Explorer\RunMRU");
             this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Windows\CurrentVersion\Explorer\Streams");
             this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Windows\CurrentVersion\Explorer\Streams\MRU");
-            this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Windows\Shell\BagMRU ");
+            this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Windows\Shell\BagMRU");
             this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Windows\Shell\Bags");
             this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Windows\ShellNoRoam\BagMRU");
             this.TryDeleteSubKeyTree(localKey, @"Software\Microsoft\Windows\ShellNoRoam\Bags");
@@ -162,9 +162,10 @@ namespace SCleaner.Cleaning
             //Run clear on firefox/netscape
             base.CallCleanEvent(CleanTaskInfo.HistoryMozilla);
             List<string> profileFiles = BrowserHelper.GetNetscapeMozillaProfileFiles();
-            try
+            Exception lastError = null;
+            foreach (string file in profileFiles)
             {
-                foreach (string file in profileFiles)
+                try
                 {
                     string filelower = file.ToLower();
                     if (filelower.EndsWith("prefs.js") && File.Exists(filelower))
@@ -182,13 +183,13 @@ namespace SCleaner.Cleaning
                     }
                     string places = file.ToLower().Replace("prefs.js", "places.sqlite");
                     if (File.Exists(places))
+                    using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + places))
                     {
-                        SQLiteConnection conn = new SQLiteConnection("Data Source=" + places);
                         conn.Open();
                         SQLiteCommand cmd = new SQLiteCommand(conn);
                         cmd.CommandText = "DELETE FROM moz_historyvisits";
                         cmd.ExecuteNonQuery();
-                        cmd.CommandText = "DELETE FROM moz_places WHERE id IN (SELECT h.id FROM moz_places h LEFT OUTER JOIN moz_historyvisits v ON h.id = v.place_id LEFT OUTER JOIN moz_bookmarks b ON h.id = b.fk WHERE v.id IS NULL AND b.id IS NULL AND SUBSTR(h.url,0,6) <> 'place:')";
+                        cmd.CommandText = "DELETE FROM moz_places WHERE id IN (SELECT h.id FROM moz_places h LEFT OUTER JOIN moz_historyvisits v ON h.id = v.place_id LEFT OUTER JOIN moz_bookmarks b ON h.id = b.fk WHERE v.id IS NULL AND b.id IS NULL AND SUBSTR(h.url,1,6) <> 'place:')";
                         cmd.ExecuteNonQuery();
                         cmd.CommandText = "DELETE FROM moz_favicons WHERE id IN (SELECT f.id FROM moz_favicons f LEFT OUTER JOIN moz_places h ON f.id = h.favicon_id WHERE h.favicon_id IS NULL)";
                         cmd.ExecuteNonQuery();
@@ -215,8 +216,8 @@ namespace SCleaner.Cleaning
                     }
                     string downloads = file.ToLower().Replace("prefs.js", "downloads.sqlite");
                     if (File.Exists(downloads))
+                    using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + downloads))
                     {
-                        SQLiteConnection conn = new SQLiteConnection("Data Source=" + downloads);
                         conn.Open();
                         SQLiteCommand cmd = new SQLiteCommand(conn);
                         cmd.CommandText = "DELETE FROM moz_downloads";
@@ -225,8 +226,8 @@ namespace SCleaner.Cleaning
                     }
                     string formhistory = file.ToLower().Replace("prefs.js", "formhistory.sqlite");
                     if (File.Exists(formhistory))
+                    using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + formhistory))
                     {
-                        SQLiteConnection conn = new SQLiteConnection("Data Source=" + formhistory);
                         conn.Open();
                         SQLiteCommand cmd = new SQLiteCommand(conn);
                         cmd.CommandText = "DELETE FROM moz_formhistory";
@@ -235,9 +236,10 @@ namespace SCleaner.Cleaning
                     }
 
                 }
-            }
-            catch (Exception)
-            {
+                catch (Exception e)
+                {
+                    lastError = e;
+                }
             }
 
 
@@ -267,6 +269,8 @@ namespace SCleaner.Cleaning
                 FileDeleter.DeleteFile(file);
             }
 
+            if (lastError != null)
+                throw lastError;
         }
 
 
@@ -275,11 +279,11 @@ namespace SCleaner.Cleaning
            try
                     {
                          if (key == Registry.CurrentUser)
-                            Registry.CurrentUser.OpenSubKey(path, true).DeleteValue(ValueName);            
+                            using (RegistryKey sub = Registry.CurrentUser.OpenSubKey(path, true)) sub.DeleteValue(ValueName);            
                          if (key == Registry.ClassesRoot)
-                             Registry.ClassesRoot.OpenSubKey(path, true).DeleteValue(ValueName);            
+                             using (RegistryKey sub = Registry.ClassesRoot.OpenSubKey(path, true)) sub.DeleteValue(ValueName);            
                          if (key == Registry.LocalMachine)
-                             Registry.LocalMachine.OpenSubKey(path, true).DeleteValue(ValueName);            
+                             using (RegistryKey sub = Registry.LocalMachine.OpenSubKey(path, true)) sub.DeleteValue(ValueName);            
                     }   
                     catch (Exception) {
                     }

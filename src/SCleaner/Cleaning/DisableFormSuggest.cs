@@ -14,6 +14,7 @@ namespace SCleaner.Cleaning
             {
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\Main", true);
                 key.SetValue("FormSuggest Passwords", "no");
+                key.Close();
             }
             catch (System.Exception e)
             {
@@ -23,6 +24,7 @@ namespace SCleaner.Cleaning
             {
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\Main", true);
                 key.SetValue("Use FormSuggest", "no");
+                key.Close();
             }
             catch (System.Exception e)
             {
@@ -32,6 +34,7 @@ namespace SCleaner.Cleaning
             {
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings", true);
                 key.SetValue("Use FormSuggest", "0");
+                key.Close();
             }
             catch (System.Exception e)
             {
@@ -41,6 +44,7 @@ namespace SCleaner.Cleaning
             {
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings", true);
                 key.SetValue("Use FormSuggest", "0");
+                key.Close();
             }
             catch (System.Exception e)
             {
@@ -50,6 +54,7 @@ namespace SCleaner.Cleaning
             {
                 key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Lsa", true);
                 key.SetValue("DisableDomainCreds", 1);
+                key.Close();
             }
             catch (System.Exception e)
             {

@@ -13,6 +13,7 @@ namespace SCleaner.Cleaning
             {
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\Main", true);
                 key.SetValue("FormSuggest Passwords", "yes");
+                key.Close();
             }
             catch (System.Exception e)
             {
@@ -22,6 +23,7 @@ namespace SCleaner.Cleaning
             {
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\Main", true);
                 key.SetValue("Use FormSuggest", "yes");
+                key.Close();
             }
             catch (System.Exception e)
             {
@@ -31,6 +33,7 @@ namespace SCleaner.Cleaning
             {
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings", true);
                 key.SetValue("Use FormSuggest", "1");
+                key.Close();
             }
             catch (System.Exception e)
             {
@@ -40,6 +43,7 @@ namespace SCleaner.Cleaning
             {
                 key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings", true);
                 key.SetValue("Use FormSuggest", "1");
+                key.Close();
             }
             catch (System.Exception e)
             {
@@ -49,6 +53,7 @@ namespace SCleaner.Cleaning
             {
                 key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Lsa", true);
                 key.SetValue("DisableDomainCreds", 0);
+                key.Close();
             }
             catch (System.Exception e)
             {

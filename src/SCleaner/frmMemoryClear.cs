@@ -259,7 +259,7 @@ namespace SCleaner
         void Optimize()
         {
 
-            System.Collections.Generic.List<string> LstAllocation = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<char[]> LstAllocation = new System.Collections.Generic.List<char[]>();
             GC.Collect();
             GC.WaitForPendingFinalizers();
 
@@ -305,7 +305,7 @@ namespace SCleaner
 
                 try
                 {
-                    LstAllocation.Add(new string('\xFF', BLOCK_SIZE / 2));
+                    LstAllocation.Add(bytesToN.ToCharArray(0, BLOCK_SIZE / 2));
                     _dblOptimized += BLOCK_SIZE;
                     blockCount++;
                 }
@@ -352,8 +352,8 @@ namespace SCleaner
                 }
                 if (!_bBreak)
                 {
-                    LstAllocation[i] = bytesTo0;
-                    LstAllocation[i] = bytesToN;
+                    bytesTo0.CopyTo(0, LstAllocation[i], 0, BLOCK_SIZE / 2);
+                    bytesToN.CopyTo(0, LstAllocation[i], 0, BLOCK_SIZE / 2);
                     LstAllocation[i] = null;
                     _dblCleaned += BLOCK_SIZE;
                 }
@@ -451,6 +451,7 @@ namespace SCleaner
             {
                 PerformanceCounter PC = new PerformanceCounter("Memory", "Available Bytes");
                 long AvailableRAM = Convert.ToInt64(PC.NextValue());
+                PC.Dispose();
                 dblAvail = AvailableRAM;
 
                 System.Management.ManagementObjectSearcher objsearch = new System.Management.ManagementObjectSearcher("SELECT totalphysicalmemory FROM Win32_ComputerSystem");
@@ -460,8 +461,10 @@ namespace SCleaner
                 foreach (System.Management.ManagementObject obj in colinstance)
                 {
                     RAM = Int64.Parse(obj["totalphysicalmemory"].ToString());
-
+                    obj.Dispose();
                 }
+                colinstance.Dispose();
+                objsearch.Dispose();
 
                 dbltotal = RAM;
             }
